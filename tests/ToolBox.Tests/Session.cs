@@ -54,6 +54,7 @@ namespace Belrerel {
         public string Quit(params string[] commands) {
             Send(commands);
             Send("quit");
+            if (!editor.WaitForExit(60000)) { editor.Kill(); }
             editor.WaitForExit();
             return Output;
         }

@@ -72,10 +72,10 @@ namespace Belrerel {
         public void ReturnAsksTheServerAgain() {
             Session session = new Session();
             session.Start("menu Belrerel/SolleVio", "click 2", "type 5 buyer@mail.example");
-            session.WaitFor(() => session.Output.Contains("[14] Button: Link Asset Store Invoice"));
+            session.WaitFor(() => session.Output.Contains("= buyer@mail.example") && session.Output.EndsWith("Link Asset Store Invoice\n"));
             session.server.Grant("buyer@mail.example", "cj1", 4);
             string output = session.Quit("key Return");
-            Assert.Contains("[12] Button: $29.99 - Buy Belrerel Json\n", output);
+            Assert.Contains("[12] Button: $29.99 - Buy Belrerel Json\n", output.Substring(output.IndexOf("= buyer@mail.example")));
             string redrawn = output.Substring(output.LastIndexOf("=="));
             Assert.Contains("[7] Label: Cloud Space Available: 4\n", redrawn);
             Assert.Contains("[12] Button: Import\n", redrawn);
