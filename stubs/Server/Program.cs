@@ -37,6 +37,7 @@ namespace Belrerel {
 
         public DownloadServer(string folder, int port) {
             this.folder = folder;
+            Directory.CreateDirectory(Path.Combine(folder, "Unity/CSU"));
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls("http://127.0.0.1:" + port);
@@ -55,8 +56,9 @@ namespace Belrerel {
 
         public void Grant(string email, string item, int downloads) {
             lock (accounts) {
-                AccountOf(email).items.Add(item);
-                AccountOf(email).downloads += downloads;
+                Account account = AccountOf(email);
+                account.items.Add(item);
+                account.downloads += downloads;
             }
         }
 
@@ -68,9 +70,9 @@ namespace Belrerel {
                 Console.WriteLine(requests.Last());
             }
             IFormCollection form = request.HasFormContentType ? await request.ReadFormAsync() : null;
-            string answer;
-            lock (accounts) { answer = Reply(path, request.Query, form); }
             string file = Path.Combine(folder, path.TrimStart('/'));
+            string answer;
+            lock (accounts) { answer = Reply(path, file, request.Query, form); }
             if (answer != null) {
                 await context.Response.WriteAsync(answer);
             } else if (File.Exists(file)) {
@@ -80,10 +82,8 @@ namespace Belrerel {
             }
         }
 
-        string Reply(string path, IQueryCollection query, IFormCollection form) {
-            Account account = AccountOf(query["email"]);
+        string Reply(string path, string file, IQueryCollection query, IFormCollection form) {
             string units = Path.Combine(folder, "Unity/CSU");
-            Directory.CreateDirectory(units);
             switch (path) {
                 case "/Unity/Counter.php":
                     counter++;
@@ -92,10 +92,11 @@ namespace Belrerel {
                     dbChecks.Add(form["dbCheck"]);
                     return "";
                 case "/Unity/CheckDBItems.php":
-                    return string.Join(",", account.items);
+                    return string.Join(",", AccountOf(query["email"]).items);
                 case "/Unity/CheckCloudSpaceAvailable.php":
-                    return account.downloads.ToString();
+                    return AccountOf(query["email"]).downloads.ToString();
                 case "/Unity/SetDownloadsAvailable.php":
+                    Account account = AccountOf(query["email"]);
                     if (account.downloads > 0) { account.downloads--; }
                     return account.downloads.ToString();
                 case "/Unity/CSU/list.php":
@@ -105,8 +106,7 @@ namespace Belrerel {
                     return "";
             }
             if (path.EndsWith("/getversion.php")) { // the file name of the newest version in that folder
-                string versions = Path.GetDirectoryName(Path.Combine(folder, path.TrimStart('/')));
-                return Directory.GetFiles(versions, "*.dll").Select(Path.GetFileName)
+                return Directory.GetFiles(Path.GetDirectoryName(file), "*.dll").Select(Path.GetFileName)
                     .OrderBy(f => Version.Parse(Path.GetFileNameWithoutExtension(f))).LastOrDefault() ?? "";
             }
             return null;
