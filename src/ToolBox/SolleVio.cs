@@ -105,6 +105,7 @@ namespace Belrerel {
             string assetURL = "http://downloads.example/Unity/CJUpdate/" + _version + ".dll";
             WWW assetURLWWW = new WWW(assetURL);
             yield return assetURLWWW;
+            if (!string.IsNullOrEmpty(assetURLWWW.error)) { yield break; }
 
             string writePath = Application.dataPath + "/Belrerel/CustomUnits/" + theItem;
 
@@ -128,7 +129,7 @@ namespace Belrerel {
                 while (!assetURLDescriptor.isDone) { yield return null; }
 
                 var bytes = assetURLDescriptor.bytes;
-                File.WriteAllBytes(writePath2, bytes);
+                if (string.IsNullOrEmpty(assetURLDescriptor.error)) { File.WriteAllBytes(writePath2, bytes); }
             }
             AssetDatabase.Refresh();
         }
@@ -138,6 +139,7 @@ namespace Belrerel {
             string assetURL = "http://downloads.example/Unity/CJUpdate/" + theItemName;
             WWW assetURLWWW = new WWW(assetURL);
             yield return assetURLWWW;
+            if (!string.IsNullOrEmpty(assetURLWWW.error)) { yield break; }
 
             if (File.Exists(Application.dataPath + "/Belrerel/CustomUnits/" + theItem)) {
                 File.Delete(Application.dataPath + "/Belrerel/CustomUnits/" + theItem);
@@ -169,7 +171,7 @@ namespace Belrerel {
             WWW www = new WWW(theUrl);
             yield return www;
             string newToolboxVersion = System.IO.Path.GetFileNameWithoutExtension(www.text);
-            if (ToolboxVersion != newToolboxVersion)
+            if (string.IsNullOrEmpty(www.error) && newToolboxVersion != "" && ToolboxVersion != newToolboxVersion)
             //Update local Toolbox
             {
                 EditorWindow getWindow = EditorWindow.GetWindow(typeof(ToolBoxUpdater), true);
@@ -188,11 +190,12 @@ namespace Belrerel {
             yield return getFileName;
             string newCSUVersion = System.IO.Path.GetFileNameWithoutExtension(getFileName.text);
 
-            if (CommunitySuperUnits.GetBelrerelJsonVersion() != newCSUVersion) {
+            if (string.IsNullOrEmpty(getFileName.error) && newCSUVersion != "" && CommunitySuperUnits.GetBelrerelJsonVersion() != newCSUVersion) {
                 string assetURL = "http://downloads.example/Unity/CSUUpdate/" + getFileName.text;
 
                 WWW assetURLWWW = new WWW(assetURL);
                 yield return assetURLWWW;
+                if (!string.IsNullOrEmpty(assetURLWWW.error)) { yield break; }
 
                 if (File.Exists(Application.dataPath + "/Belrerel/Editor/" + theItem)) {
                     File.Delete(Application.dataPath + "/Belrerel/Editor/" + theItem);
@@ -626,6 +629,7 @@ namespace Belrerel {
                 Bolt.FlowMachine[] allGUMScripts = Resources.FindObjectsOfTypeAll<FlowMachine>();
                 if (allGUMScripts == null) { return; }
                 foreach (FlowMachine thisScript in allGUMScripts) {
+                    string name = null;
                     try {
                         name = thisScript.nest.macro.name;
                     } catch (Exception) {

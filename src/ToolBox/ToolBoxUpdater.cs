@@ -20,9 +20,11 @@ namespace Belrerel {
             WWW assetURLWWW = new WWW("http://downloads.example/Unity/ToolboxUpdate/" + getFileName.text);
             yield return assetURLWWW;
 
-            ShowNotification(new GUIContent("Updating ToolBox..."));
-            File.WriteAllBytes(Application.dataPath + "/Belrerel/Editor/ToolBox.dll", assetURLWWW.bytes);
-            AssetDatabase.Refresh();
+            if (string.IsNullOrEmpty(getFileName.error) && string.IsNullOrEmpty(assetURLWWW.error)) {
+                ShowNotification(new GUIContent("Updating ToolBox..."));
+                File.WriteAllBytes(Application.dataPath + "/Belrerel/Editor/ToolBox.dll", assetURLWWW.bytes);
+                AssetDatabase.Refresh();
+            }
             Close();
         }
     }

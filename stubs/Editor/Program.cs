@@ -95,7 +95,7 @@ namespace Belrerel {
                     break;
                 case "add":
                     GameObject added = new GameObject(words[1]);
-                    added.AddComponent<FlowMachine>().nest.macro = Macro(words[2]);
+                    added.AddComponent<FlowMachine>().nest.macro = words.Length > 2 ? Macro(words[2]) : null;
                     added.AddComponent<Variables>();
                     Console.WriteLine("Added " + added);
                     break;

@@ -225,16 +225,21 @@ namespace UnityEngine {
     public class WWW : AsyncOperation {
         internal static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 
-        public WWW(string url) { answer = Fetch(client.GetAsync(url)); }
+        public WWW(string url) { answer = Fetch(client.GetAsync(url), this); }
 
-        internal static async Task<byte[]> Fetch(Task<HttpResponseMessage> request) {
+        internal static async Task<byte[]> Fetch(Task<HttpResponseMessage> request, WWW www = null) {
             try {
-                return await (await request).Content.ReadAsByteArrayAsync();
+                HttpResponseMessage response = await request;
+                if (!response.IsSuccessStatusCode) { www?.error = (int)response.StatusCode + " " + response.ReasonPhrase; }
+                return await response.Content.ReadAsByteArrayAsync();
             } catch (Exception e) {
                 Debug.LogException(e);
+                www?.error = e.Message;
                 return new byte[0];
             }
         }
+
+        public string error { get; private set; } // null when the request succeeded
 
         public byte[] bytes { get { return answer.Result; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }

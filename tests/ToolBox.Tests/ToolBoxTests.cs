@@ -100,6 +100,15 @@ namespace Belrerel {
             File.Copy(session.serverFiles + "/Unity/CJUpdate/1.0.3.dll", session.project + "/Assets/Belrerel/CustomUnits/BelrerelJson.dll");
             Assert.Contains("Opened SolleVio\nBelrerelJson loaded\n", session.Run("menu Belrerel/SolleVio"));
         }
+
+        [Fact]
+        public void AFailedImportDownloadInstallsNothing() {
+            Session session = new Session();
+            File.Delete(session.serverFiles + "/Unity/CJUpdate/1.0.3.dll");
+            session.server.Grant("buyer@mail.example", "cj1", 3);
+            session.Run("menu Belrerel/SolleVio", "click 2", "type 5 buyer@mail.example", "click 12");
+            Assert.Null(session.Asset("Assets/Belrerel/CustomUnits/BelrerelJson.dll"));
+        }
     }
 
     public class UpdateTests {
@@ -120,6 +129,24 @@ namespace Belrerel {
             File.WriteAllText(session.serverFiles + "/Unity/CSUUpdate/1.0.1.dll", "csu 1.0.1");
             Assert.Contains("Notification: Updating Community Super Units...\n", session.Run("menu Belrerel/SolleVio"));
             Assert.Equal("csu 1.0.1", session.Asset("Assets/Belrerel/Editor/CommunitySuperUnits.dll"));
+        }
+
+        [Fact]
+        public void FailedVersionRequestsKeepTheToolBoxOpenAndCommunitySuperUnitsInstalled() {
+            Session session = new Session();
+            Directory.Delete(session.serverFiles + "/Unity/ToolboxUpdate", true);
+            Directory.Delete(session.serverFiles + "/Unity/CSUUpdate", true);
+            File.WriteAllText(Directory.CreateDirectory(session.project + "/Assets/Belrerel/Editor").FullName + "/CommunitySuperUnits.dll", "csu 1.0.0");
+            Assert.DoesNotContain("Closed", session.Run("menu Belrerel/SolleVio"));
+            Assert.Equal("csu 1.0.0", session.Asset("Assets/Belrerel/Editor/CommunitySuperUnits.dll"));
+        }
+
+        [Fact]
+        public void AFailedToolBoxDownloadWritesNothing() {
+            Session session = new Session();
+            File.CreateSymbolicLink(session.serverFiles + "/Unity/ToolboxUpdate/1.0.2.dll", "missing");
+            Assert.Contains("Closed ToolBoxUpdater\n", session.Run("menu Belrerel/SolleVio"));
+            Assert.Null(session.Asset("Assets/Belrerel/Editor/ToolBox.dll"));
         }
     }
 
@@ -152,11 +179,12 @@ namespace Belrerel {
 
         [Fact]
         public void XferCopiesTheSelectedVariablesToObjectsOfTheSameMacro() {
-            string output = new Session().Run("add A Enemy", "add B Enemy", "add C Other", "set A hp 5", "set C hp 1", "select A",
-                "menu Belrerel/SolleVio", "click 7", "Yes", "select B", "select C");
+            string output = new Session().Run("add A Enemy", "add B Enemy", "add D", "add C Other", "set A hp 5", "set C hp 1", "select A",
+                "menu Belrerel/SolleVio", "click 7", "Yes", "select B", "select C", "select D");
             Assert.Contains("Notification: Variables Copied", output);
             Assert.Contains("Selected B " + Enemy + "{\"hp\":\"5\"}}", output);
             Assert.Contains("Variables{\"declarations\":{\"hp\":\"1\"}}", output.Substring(output.IndexOf("Selected C")));
+            Assert.Contains("Selected D Transform{} FlowMachine{\"nest\":{}} Variables{\"declarations\":{}}", output);
         }
 
         [Fact]
