@@ -32,6 +32,7 @@ namespace Belrerel {
         IEnumerator DownloadUnit(string unit) {
             WWW assetURLWWW = new WWW("http://downloads.example/Unity/CSU/" + unit + ".asset");
             yield return assetURLWWW;
+            if (!string.IsNullOrEmpty(assetURLWWW.error)) { yield break; }
 
             Directory.CreateDirectory(Application.dataPath + "/Belrerel/SuperUnits");
             File.WriteAllBytes(Application.dataPath + "/Belrerel/SuperUnits/" + unit + ".asset", assetURLWWW.bytes);

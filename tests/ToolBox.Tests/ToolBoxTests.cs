@@ -155,9 +155,14 @@ namespace Belrerel {
         [Fact]
         public void BoltSuperUnitsOpensTheCommunityWindowWithTheServersUnits() {
             Session session = new Session();
-            File.WriteAllText(Directory.CreateDirectory(session.serverFiles + "/Unity/CSU").FullName + "/Jump.asset", "");
-            string output = session.Run("menu Belrerel/SolleVio", "click 5");
+            string jump = Directory.CreateDirectory(session.serverFiles + "/Unity/CSU").FullName + "/Jump.asset";
+            File.WriteAllText(jump, "");
+            session.Start("menu Belrerel/SolleVio", "click 5");
+            session.WaitFor(() => session.Output.Contains("[3] Button: Download\n"));
+            File.Delete(jump);
+            string output = session.Quit("click 3");
             Assert.Contains("== CommunitySuperUnits (500x750) ==\n[1] Label: Community Super Units\n[2] Label: Jump\n[3] Button: Download\n", output);
+            Assert.DoesNotContain("Downloaded", output);
         }
 
         [Fact]
