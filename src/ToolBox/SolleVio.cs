@@ -313,10 +313,10 @@ namespace Belrerel {
             }
         }
 
-        public static List<Category> GetListFromEnum<Category>() {
-            List<Category> list = new List<Category>();
+        public static List<T> GetListFromEnum<T>() {
+            List<T> list = new List<T>();
 
-            foreach (Category value in Enum.GetValues(typeof(Category))) {
+            foreach (T value in Enum.GetValues(typeof(T))) {
                 list.Add(value);
             }
 
@@ -407,8 +407,8 @@ namespace Belrerel {
                 if (GUILayout.Button(donateImage, GUILayout.Width(200), GUILayout.Height(100))) {
                     var webViewEditorWindowType = Assembly.Load("UnityEditor.dll").GetType("UnityEditor.Web.WebViewEditorWindowTabs");
                     var createFlags = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
-                    var createGenefifMethod = webViewEditorWindowType.GetMethod("Create", createFlags).MakeGenericMethod(webViewEditorWindowType);
-                    var thisWebView = createGenefifMethod.Invoke(null, new object[] { "Donate WebView", Url, 200, 530, 800, 600 });
+                    var createGenericMethod = webViewEditorWindowType.GetMethod("Create", createFlags).MakeGenericMethod(webViewEditorWindowType);
+                    var thisWebView = createGenericMethod.Invoke(null, new object[] { "Donate WebView", Url, 200, 530, 800, 600 });
                 }
 
                 GUILayout.FlexibleSpace();
@@ -550,9 +550,9 @@ namespace Belrerel {
         private void OpenWebView(string wUrl, string webviewName) {
             var webViewEditorWindowType = Assembly.Load("UnityEditor.dll").GetType("UnityEditor.Web.WebViewEditorWindowTabs");
             var createFlags = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
-            var createGenefifMethod = webViewEditorWindowType.GetMethod("Create", createFlags).MakeGenericMethod(webViewEditorWindowType);
+            var createGenericMethod = webViewEditorWindowType.GetMethod("Create", createFlags).MakeGenericMethod(webViewEditorWindowType);
 
-            var thisWebView = createGenefifMethod.Invoke(null, new object[] { webviewName, wUrl, 200, 530, 800, 600 });
+            var thisWebView = createGenericMethod.Invoke(null, new object[] { webviewName, wUrl, 200, 530, 800, 600 });
         }
 
         Vector2 scrollPos;
@@ -626,9 +626,9 @@ namespace Belrerel {
             Bolt.FlowMachine targetMacro = ((Transform)Selection.activeTransform).GetComponent<FlowMachine>();
 
             if (targetMacro != null && targetVar != null) {
-                Bolt.FlowMachine[] allGUMScripts = Resources.FindObjectsOfTypeAll<FlowMachine>();
-                if (allGUMScripts == null) { return; }
-                foreach (FlowMachine thisScript in allGUMScripts) {
+                Bolt.FlowMachine[] allFlowMachines = Resources.FindObjectsOfTypeAll<FlowMachine>();
+                if (allFlowMachines == null) { return; }
+                foreach (FlowMachine thisScript in allFlowMachines) {
                     string name = null;
                     try {
                         name = thisScript.nest.macro.name;
