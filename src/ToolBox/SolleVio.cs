@@ -91,12 +91,11 @@ namespace Belrerel {
 
         private IEnumerator CheckDB()
         {
-            urlDBCheck = "http://downloads.example/Unity/BoltDBCheck.php";
             WWWForm theForm = new WWWForm();
             theForm.AddField("dbCheck", _myString3.stringValue);
             UnityWebRequest webRequestDB = UnityWebRequest.Post(urlDBCheck, theForm);
             webRequestDB.chunkedTransfer = false;
-            yield return webRequestDB.SendWebRequest(); ;
+            yield return webRequestDB.SendWebRequest();
         }
 
         IEnumerator DownloadFile(string item) {
@@ -159,14 +158,12 @@ namespace Belrerel {
             }
             WWW www = new WWW(theUrl);
             yield return www;
-            _version = www.text;
-            _version = System.IO.Path.GetFileNameWithoutExtension(_version);
+            _version = System.IO.Path.GetFileNameWithoutExtension(www.text);
 
         }
 
         IEnumerator GetToolboxVersion() {
-            string theUrl = "";
-            theUrl = "http://downloads.example/Unity/ToolboxUpdate/getversion.php";
+            string theUrl = "http://downloads.example/Unity/ToolboxUpdate/getversion.php";
 
             WWW www = new WWW(theUrl);
             yield return www;
@@ -257,8 +254,8 @@ namespace Belrerel {
             _myString2 = soTarget.FindProperty("myString2");
             _myString3 = soTarget.FindProperty("myString3");
 
-            string imagePath3 = (Application.dataPath + "/Belrerel/Editor/Resources/Images/paypaldonate.png");
-            string imagePath4 = (Application.dataPath + "/Belrerel/Editor/Resources/Images/BelrerelJson.png");
+            string imagePath3 = Application.dataPath + "/Belrerel/Editor/Resources/Images/paypaldonate.png";
+            string imagePath4 = Application.dataPath + "/Belrerel/Editor/Resources/Images/BelrerelJson.png";
 
             var fileData = File.ReadAllBytes(imagePath3);
             donateImage = new Texture2D(1, 1);
@@ -359,11 +356,9 @@ namespace Belrerel {
         }
 
         private void DrawTabs() {
-            Category tabIndex;
             int selectedIndex = (int)_categorySelected;
             selectedIndex = GUILayout.Toolbar(selectedIndex, _categoryLabels.ToArray());
-            tabIndex = _categories[selectedIndex];
-            _categorySelected = tabIndex;
+            _categorySelected = _categories[selectedIndex];
         }
         private float interval = 0;
         bool isOnline = false; float nextTime = 0;
@@ -375,8 +370,7 @@ namespace Belrerel {
             if (_categorySelected == Category.Community) {
                 GUILayout.BeginHorizontal();
                 GUILayout.FlexibleSpace();
-                GUIStyle lStyle = new GUIStyle();
-                lStyle = EditorStyles.boldLabel; lStyle = EditorStyles.largeLabel; lStyle.normal.textColor = Color.white; lStyle.fontSize = 20;
+                GUIStyle lStyle = EditorStyles.largeLabel; lStyle.normal.textColor = Color.white; lStyle.fontSize = 20;
                 GUILayout.Label("Main Page Coming Soon", lStyle);
                 GUILayout.FlexibleSpace();
                 GUILayout.EndHorizontal();
@@ -408,7 +402,7 @@ namespace Belrerel {
                     var webViewEditorWindowType = Assembly.Load("UnityEditor.dll").GetType("UnityEditor.Web.WebViewEditorWindowTabs");
                     var createFlags = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
                     var createGenericMethod = webViewEditorWindowType.GetMethod("Create", createFlags).MakeGenericMethod(webViewEditorWindowType);
-                    var thisWebView = createGenericMethod.Invoke(null, new object[] { "Donate WebView", Url, 200, 530, 800, 600 });
+                    createGenericMethod.Invoke(null, new object[] { "Donate WebView", Url, 200, 530, 800, 600 });
                 }
 
                 GUILayout.FlexibleSpace();
@@ -424,8 +418,7 @@ namespace Belrerel {
             if (_categorySelected == Category.Info) {
                 GUILayout.BeginHorizontal();
                 GUILayout.FlexibleSpace();
-                GUIStyle lStyle = new GUIStyle();
-                lStyle = EditorStyles.boldLabel; lStyle = EditorStyles.largeLabel; lStyle.normal.textColor = Color.white; lStyle.fontSize = 20;
+                GUIStyle lStyle = EditorStyles.largeLabel; lStyle.normal.textColor = Color.white; lStyle.fontSize = 20;
                 GUILayout.Label("Info", lStyle);
                 GUILayout.FlexibleSpace();
                 GUILayout.EndHorizontal();
@@ -480,8 +473,7 @@ namespace Belrerel {
                 isMainShowing = false;
                 GUILayout.BeginHorizontal();
                 GUILayout.FlexibleSpace();
-                GUIStyle lStyle = new GUIStyle();
-                lStyle = EditorStyles.boldLabel; lStyle = EditorStyles.largeLabel; lStyle.normal.textColor = Color.white; lStyle.fontSize = 30;
+                GUIStyle lStyle = EditorStyles.largeLabel; lStyle.normal.textColor = Color.white; lStyle.fontSize = 30;
                 GUILayout.Label("Store", lStyle);
                 GUILayout.FlexibleSpace();
                 GUILayout.EndHorizontal();
@@ -492,8 +484,7 @@ namespace Belrerel {
                     EditorCoroutineUtility.StartCoroutineOwnerless(GetItems());
                     EditorCoroutineUtility.StartCoroutineOwnerless(GetDownloadsAvailable("cj1", false));
                 }
-                GUIStyle lStyle2 = new GUIStyle();
-                lStyle2 = EditorStyles.boldLabel; lStyle2 = EditorStyles.largeLabel; lStyle2.normal.textColor = Color.white; lStyle2.fontSize = 9;
+                GUIStyle lStyle2 = EditorStyles.largeLabel; lStyle2.normal.textColor = Color.white; lStyle2.fontSize = 9;
                 GUILayout.Label("* Close window to Build Unit Options after Import *", lStyle2);
 
                 GUILayout.Label("Cloud Space Available: " + _downloadsAvailable);
@@ -552,7 +543,7 @@ namespace Belrerel {
             var createFlags = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
             var createGenericMethod = webViewEditorWindowType.GetMethod("Create", createFlags).MakeGenericMethod(webViewEditorWindowType);
 
-            var thisWebView = createGenericMethod.Invoke(null, new object[] { webviewName, wUrl, 200, 530, 800, 600 });
+            createGenericMethod.Invoke(null, new object[] { webviewName, wUrl, 200, 530, 800, 600 });
         }
 
         Vector2 scrollPos;
@@ -563,8 +554,7 @@ namespace Belrerel {
                 isMainShowing = false;
                 GUILayout.BeginHorizontal();
                 GUILayout.FlexibleSpace();
-                GUIStyle lStyle = new GUIStyle();
-                lStyle = EditorStyles.boldLabel; lStyle = EditorStyles.largeLabel; lStyle.normal.textColor = Color.white; lStyle.fontSize = 20;
+                GUIStyle lStyle = EditorStyles.largeLabel; lStyle.normal.textColor = Color.white; lStyle.fontSize = 20;
                 GUILayout.Label("Community", lStyle);
                 GUILayout.FlexibleSpace();
                 GUILayout.EndHorizontal();
@@ -622,8 +612,8 @@ namespace Belrerel {
                 ShowNotification(new GUIContent("Object Doesn't have Flow Machine"));
                 return;
             }
-            Bolt.Variables targetVar = ((Transform)Selection.activeTransform).GetComponent<Variables>();
-            Bolt.FlowMachine targetMacro = ((Transform)Selection.activeTransform).GetComponent<FlowMachine>();
+            Bolt.Variables targetVar = Selection.activeTransform.GetComponent<Variables>();
+            Bolt.FlowMachine targetMacro = Selection.activeTransform.GetComponent<FlowMachine>();
 
             if (targetMacro != null && targetVar != null) {
                 Bolt.FlowMachine[] allFlowMachines = Resources.FindObjectsOfTypeAll<FlowMachine>();

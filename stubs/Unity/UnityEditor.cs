@@ -123,7 +123,7 @@ namespace UnityEditor {
     }
 
     public class EditorStyles {
-        public static GUIStyle boldLabel = new GUIStyle(), largeLabel = new GUIStyle(), label = new GUIStyle();
+        public static GUIStyle largeLabel = new GUIStyle(), label = new GUIStyle();
     }
 
     public class EditorGUI {
