@@ -597,8 +597,7 @@ namespace Belrerel {
 
                 if (isOnline) {
                     if (GUILayout.Button(donateImage, GUILayout.Width(200), GUILayout.Height(70))) {
-                        var thisUrl = "https://www.paypal.com/cgi-bin/webscr?cmd=_s-xclick&hosted_button_id=YOUR_DONATE_BUTTON_ID&source=url";
-                        OpenWebView(thisUrl, "WebView");
+                        OpenWebView(Url, "WebView");
                     }
                 }
                 GUILayout.FlexibleSpace();
